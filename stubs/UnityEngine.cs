@@ -413,7 +413,7 @@ namespace UnityEngine
 	{
 		public static Vector3 gravity;
 
-		// Moves each non-kinematic body by gravity, its forces and drag; every body mass 1
+		// Moves each non-kinematic body by gravity, its forces and drag; every body has mass 1
 		public static void Simulate(float step)
 		{
 			foreach(Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
@@ -432,6 +432,10 @@ namespace UnityEngine
 					}
 					body.velocity = (body.velocity + acceleration*step)*Mathf.Clamp01(1.0f - body.drag*step);
 					body.position = body.position + body.velocity*step;
+				}
+				else
+				{
+					body.velocity = Vector3.zero; //A kinematic body only has the velocity of this step's MovePosition
 				}
 				body.force = Vector3.zero;
 			}

@@ -14,12 +14,13 @@ public class SnowGlobeTests
 		return scene;
 	}
 
+	//Side to side with the pointer below the globe's base, which keeps a held globe down on the mantel
 	private static void Shake(SnowGlobeScene scene, int swings)
 	{
 		for(int i = 0; i < swings; i++)
 		{
-			scene.Run(0.25f, 250.0f, 260.0f, "");
-			scene.Run(0.25f, 550.0f, 260.0f, "");
+			scene.Run(0.25f, 250.0f, 150.0f, "");
+			scene.Run(0.25f, 550.0f, 150.0f, "");
 		}
 	}
 
@@ -85,10 +86,14 @@ public class SnowGlobeTests
 		Shake(scene, 14);
 		Animator santa = scene.globe.innerObject.GetComponent<Animator>();
 		Assert.True(scene.globe.santaHeadMat.GetFloat("_PukeAmount") >= 1.0f);
-		Assert.False(santa.GetBool("sick"));
-		scene.Run(0.1f, 400.0f, 260.0f, "up");
 		Assert.Equal(0.0f, GlobePosition(scene).y);
-		scene.Run(0.1f, 400.0f, 260.0f, "");
+		Assert.False(santa.GetBool("sick"));
+		scene.Run(0.5f, 400.0f, 260.0f, "");
+		scene.Run(0.05f, 400.0f, 260.0f, "up");
+		Assert.True(GlobePosition(scene).y > 0.5f);
+		Assert.False(santa.GetBool("sick"));
+		scene.Run(1.0f, 400.0f, 260.0f, "");
+		Assert.Equal(0.0f, GlobePosition(scene).y);
 		Assert.True(santa.GetBool("sick"));
 		scene.Run(5.0f, 400.0f, 260.0f, "");
 		float glow = scene.globe.glowPlaneMat.GetColor("_TintColor").a;
