@@ -7,8 +7,8 @@ using UnityEngine;
 // frames at 60 a second and physics steps at 50 a second, as Unity does.
 public class SnowGlobeScene
 {
-	public const int FrameRate = 60;
-	public const int FixedRate = 50;
+	private const int FrameRate = 60;
+	private const int FixedRate = 50;
 	public GlobeController globe;
 	public LightFlicker flicker;
 	public TexturePanFollower pan;

@@ -19,20 +19,13 @@ public class PerlinSimplexNoise
 		float y0 = y - (j - t);
 		float z0 = z - (k - t);
 
-		//Which of the six simplices in the cell: the second and third corners step along the largest offsets
-		int i1, j1, k1, i2, j2, k2;
-		if(x0 >= y0)
-		{
-			if(y0 >= z0)		{ i1 = 1; j1 = 0; k1 = 0; i2 = 1; j2 = 1; k2 = 0; }
-			else if(x0 >= z0)	{ i1 = 1; j1 = 0; k1 = 0; i2 = 1; j2 = 0; k2 = 1; }
-			else				{ i1 = 0; j1 = 0; k1 = 1; i2 = 1; j2 = 0; k2 = 1; }
-		}
-		else
-		{
-			if(y0 < z0)			{ i1 = 0; j1 = 0; k1 = 1; i2 = 0; j2 = 1; k2 = 1; }
-			else if(x0 < z0)	{ i1 = 0; j1 = 1; k1 = 0; i2 = 0; j2 = 1; k2 = 1; }
-			else				{ i1 = 0; j1 = 1; k1 = 0; i2 = 1; j2 = 1; k2 = 0; }
-		}
+		//Which of the six simplices in the cell: the second corner steps along the largest offset, the third along the two largest
+		int i1 = (x0 >= y0 && x0 >= z0) ? 1 : 0;
+		int j1 = (y0 > x0 && y0 >= z0) ? 1 : 0;
+		int k1 = (z0 > x0 && z0 > y0) ? 1 : 0;
+		int i2 = (x0 >= y0 || x0 >= z0) ? 1 : 0;
+		int j2 = (y0 > x0 || y0 >= z0) ? 1 : 0;
+		int k2 = (z0 > x0 || z0 > y0) ? 1 : 0;
 
 		float n = Corner(i, j, k, x0, y0, z0);
 		n += Corner(i + i1, j + j1, k + k1, x0 - i1 + G3, y0 - j1 + G3, z0 - k1 + G3);

@@ -48,16 +48,9 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			obj.destroyed = true;
-			Component c = obj as Component;
-			if(c != null)
-			{
-				c.gameObject.components.Remove(c);
-			}
-			else
-			{
-				world.Remove((GameObject)obj);
-			}
+			Component c = (Component)obj; //Only tweens are destroyed here
+			c.destroyed = true;
+			c.gameObject.components.Remove(c);
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Component
@@ -190,9 +183,20 @@ namespace UnityEngine
 		public static Vector3 one { get { return new Vector3(1.0f, 1.0f, 1.0f); } }
 		public static Vector3 down { get { return new Vector3(0.0f, -1.0f, 0.0f); } }
 
-		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x*d, a.y*d, a.z*d); }
+		public static Vector3 operator +(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+		}
+
+		public static Vector3 operator -(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+		}
+
+		public static Vector3 operator *(Vector3 a, float d)
+		{
+			return new Vector3(a.x*d, a.y*d, a.z*d);
+		}
 
 		public float magnitude { get { return System.MathF.Sqrt(x*x + y*y + z*z); } }
 		public Vector3 normalized { get { return Normalize(this); } }
@@ -289,23 +293,65 @@ namespace UnityEngine
 		private Dictionary<string, float> floats = new Dictionary<string, float>();
 		private Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
-		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-		public float GetFloat(string propertyName) { return floats.GetValueOrDefault(propertyName); }
-		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
-		public Color GetColor(string propertyName) { return colors.GetValueOrDefault(propertyName); }
+		public void SetFloat(string propertyName, float value)
+		{
+			floats[propertyName] = value;
+		}
+
+		public float GetFloat(string propertyName)
+		{
+			return floats.GetValueOrDefault(propertyName);
+		}
+
+		public void SetColor(string propertyName, Color color)
+		{
+			colors[propertyName] = color;
+		}
+
+		public Color GetColor(string propertyName)
+		{
+			return colors.GetValueOrDefault(propertyName);
+		}
 	}
 
 	public static class Mathf
 	{
 		public const float NegativeInfinity = float.NegativeInfinity;
 
-		public static float Lerp(float a, float b, float t) { return a + (b - a)*Clamp01(t); }
-		public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
-		public static float Clamp01(float value) { return Clamp(value, 0.0f, 1.0f); }
-		public static float Abs(float f) { return System.MathF.Abs(f); }
-		public static float Sin(float f) { return System.MathF.Sin(f); }
-		public static float Floor(float f) { return System.MathF.Floor(f); }
-		public static float Pow(float f, float p) { return System.MathF.Pow(f, p); }
+		public static float Lerp(float a, float b, float t)
+		{
+			return a + (b - a)*Clamp01(t);
+		}
+
+		public static float Clamp(float value, float min, float max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
+		public static float Clamp01(float value)
+		{
+			return Clamp(value, 0.0f, 1.0f);
+		}
+
+		public static float Abs(float f)
+		{
+			return System.MathF.Abs(f);
+		}
+
+		public static float Sin(float f)
+		{
+			return System.MathF.Sin(f);
+		}
+
+		public static float Floor(float f)
+		{
+			return System.MathF.Floor(f);
+		}
+
+		public static float Pow(float f, float p)
+		{
+			return System.MathF.Pow(f, p);
+		}
 	}
 
 	public static class Random
@@ -451,16 +497,30 @@ namespace UnityEngine
 	{
 		public bool isPlaying = true; //Plays on awake
 
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play()
+		{
+			isPlaying = true;
+		}
+
+		public void Stop()
+		{
+			isPlaying = false;
+		}
 	}
 
 	public class Animator : Component
 	{
 		private Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { return bools.GetValueOrDefault(name); }
+		public void SetBool(string name, bool value)
+		{
+			bools[name] = value;
+		}
+
+		public bool GetBool(string name)
+		{
+			return bools.GetValueOrDefault(name);
+		}
 	}
 
 	// No animation clips are played here
@@ -481,7 +541,10 @@ namespace UnityEngine
 		public bool loop;
 		public bool isPlaying;
 
-		public void Play() { isPlaying = true; }
+		public void Play()
+		{
+			isPlaying = true;
+		}
 	}
 
 	public static class Debug
