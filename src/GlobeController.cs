@@ -124,7 +124,7 @@ public class GlobeController : MonoBehaviour
 		santaRArmMat.SetFloat("_PukeAmount", 0.0f);
 		glowPlaneMat.SetColor("_TintColor", new Color(0.0f, 0.0f, 0.0f, 0.0f));
 		snowParticleMat.SetColor("_TintColor", new Color(1.0f, 1.0f, 1.0f, 0.0f));
-		snowParticleIntroMat.SetColor("_TintColor", new Color(1.0f, 1.0f, 1.0f, 275.0f/1000.0f));
+		snowParticleIntroMat.SetColor("_TintColor", new Color(1.0f, 1.0f, 1.0f, 0.275f));
 
 		//Don't start the puke particles until we're ready
 		this.pukeParticles.GetComponent<ParticleSystem>().Stop();
@@ -145,7 +145,7 @@ public class GlobeController : MonoBehaviour
 	//This function steadies our FOV while the camera rotates through the intro
 	public void OnIntroUpdate()
 	{
-		Camera.main.fov = Mathf.Lerp(CAMERA_START_FOV, CAMERA_INTRO_FOV, (this.cameraObject.transform.rotation.eulerAngles.x - CAMERA_START_X_ROT)/-14.152283f);
+		Camera.main.fov = Mathf.Lerp(CAMERA_START_FOV, CAMERA_INTRO_FOV, (this.cameraObject.transform.rotation.eulerAngles.x - CAMERA_START_X_ROT)/(CAMERA_INTRO_X_ROT - CAMERA_START_X_ROT));
 	}
 	
 	public void DoZoomOut()
@@ -195,10 +195,10 @@ public class GlobeController : MonoBehaviour
 			{
 				//Bring the OTHER snow in
 				Color c = this.snowParticleMat.GetColor("_TintColor");
-				c.a = Mathf.Clamp(c.a + 0.001f, 0, 275.0f/1000.0f);
+				c.a = Mathf.Clamp(c.a + 0.001f, 0, 0.275f);
 				//Shoo out the OTHER snow
 				Color c2 = this.snowParticleIntroMat.GetColor("_TintColor");
-				c2.a = Mathf.Clamp(c2.a - 0.007f, 0, 275.0f/1000.0f);
+				c2.a = Mathf.Clamp(c2.a - 0.007f, 0, 0.275f);
 				this.snowParticleIntroMat.SetColor("_TintColor", c2);
 				//Apply our snow colors
 				this.snowParticleMat.SetColor("_TintColor", c);
@@ -236,7 +236,7 @@ public class GlobeController : MonoBehaviour
 		this.objPuke.transform.parent = this.innerObject.transform;
 		this.objNoiseSphere = Instantiate(noiseSphereObject, this.innerGlobe.transform.position, Quaternion.Euler(0.0f, -63.0f, 0.0f)) as GameObject;	
 		this.objNoiseSphere.transform.parent = this.innerGlobe.transform;
-		this.noisePileObject.transform.localScale = Vector3.one * 1.0f;
+		this.noisePileObject.transform.localScale = Vector3.one;
 
 		//Use iTween to move this little pile up to a height of 0.8f
 		iTween.MoveTo(this.noisePileObject, iTween.Hash("y", 0.8f, "time", 3.0f, "delay", 0.05f, "easetype", "linear"));
