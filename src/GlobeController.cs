@@ -328,11 +328,10 @@ public class GlobeController : MonoBehaviour
 					{
 						bShaking = true;
 						this.fShakeTime += Time.fixedTime*0.035f;
-						float theTime = fShakeTime;
-						vSantaPukePos.y = this.innerGlobe.transform.position.y + 0.18f + Mathf.Clamp((Mathf.Sin((theTime*theTime)*0.1f)*Mathf.Pow(theTime, 1.4f))*0.005f, -0.3f, 0.3f);
+						vSantaPukePos.y = this.innerGlobe.transform.position.y + 0.18f + Mathf.Clamp((Mathf.Sin((fShakeTime*fShakeTime)*0.1f)*Mathf.Pow(fShakeTime, 1.4f))*0.005f, -0.3f, 0.3f);
 						vVel = go.transform.position - vSantaPukePos;
 
-						touchTime = Mathf.Clamp01(touchTime -= 0.01f) + 0.01f;
+						touchTime = Mathf.Clamp01(touchTime - 0.01f) + 0.01f;
 					}
 				}
 
@@ -426,7 +425,7 @@ public class GlobeController : MonoBehaviour
 		{
 			iSantaHits++;
 			
-			float iPuke = (float)iSantaHits/(float)this.santaPukeLimit;
+			float iPuke = (float)iSantaHits/this.santaPukeLimit;
 			this.santaHeadMat.SetFloat("_PukeAmount", iPuke);
 			this.santaLArmMat.SetFloat("_PukeAmount", iPuke);
 			this.santaRArmMat.SetFloat("_PukeAmount", iPuke);
