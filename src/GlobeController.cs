@@ -273,7 +273,7 @@ public class GlobeController : MonoBehaviour
 			this.innerObject.GetComponent<Animator>().SetBool("sick", true);
 		}
 
-		bool bDoMantelGlow = false;
+		bool bSantaHitSide = false;
 		float dist = this.mouseObject.GetComponent<Dragable>().mouseParent.GetComponent<MouseFollower>().distance;
 		if(dist < 0.1f)
 		{
@@ -361,11 +361,11 @@ public class GlobeController : MonoBehaviour
 
 				//Add an animating force that is driven by a noise field
 				float magnitude = fActualMagnitude * (fDragTime/flowRampTime);
-				Vector3 noiseForce = go.transform.position*flowNoiseScale;
-				noiseForce.z += Time.time * flowNoiseSpeed * 0.05f;
+				Vector3 noisePos = go.transform.position*flowNoiseScale;
+				noisePos.z += Time.time * flowNoiseSpeed * 0.05f;
 				if(magnitude > 0.0f)
 				{
-					go.rigidbody.AddForce(new Vector3(simplexNoise.noise(noiseForce.x, noiseForce.y, noiseForce.z),  simplexNoise.noise(noiseForce.y, noiseForce.z, noiseForce.x), simplexNoise.noise(noiseForce.z, noiseForce.x, noiseForce.y))*magnitude);
+					go.rigidbody.AddForce(new Vector3(simplexNoise.noise(noisePos.x, noisePos.y, noisePos.z),  simplexNoise.noise(noisePos.y, noisePos.z, noisePos.x), simplexNoise.noise(noisePos.z, noisePos.x, noisePos.y))*magnitude);
 				}
 
 				float globeRadius = this.GetComponent<SphereCollider>().radius - (go.GetComponent<SphereCollider>().radius*go.transform.localScale.x);
@@ -389,7 +389,7 @@ public class GlobeController : MonoBehaviour
 					{
 						if(go.rigidbody.velocity.magnitude > 0.1f)
 						{
-							bDoMantelGlow = true;
+							bSantaHitSide = true;
 						}
 					}
 				}
@@ -421,14 +421,14 @@ public class GlobeController : MonoBehaviour
 		}
 		 
 		//Check if Santa is hitting the sides
-		if(bDoMantelGlow == true && bSantaPuking == false && bDoneZooming == true)
+		if(bSantaHitSide == true && bSantaPuking == false && bDoneZooming == true)
 		{
 			iSantaHits++;
 			
-			float iPuke = (float)iSantaHits/this.santaPukeLimit;
-			this.santaHeadMat.SetFloat("_PukeAmount", iPuke);
-			this.santaLArmMat.SetFloat("_PukeAmount", iPuke);
-			this.santaRArmMat.SetFloat("_PukeAmount", iPuke);
+			float fPukeAmount = (float)iSantaHits/this.santaPukeLimit;
+			this.santaHeadMat.SetFloat("_PukeAmount", fPukeAmount);
+			this.santaLArmMat.SetFloat("_PukeAmount", fPukeAmount);
+			this.santaRArmMat.SetFloat("_PukeAmount", fPukeAmount);
 			
 			Debug.Log("SANTA HITS: " + iSantaHits);
 		}
