@@ -20,16 +20,14 @@ public class LightFlicker : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		{
-			fModulatedSpeed = flickerSpeed*0.25f + (((Mathf.Sin(Time.time)*0.5f)+0.5f)*(flickerSpeed*0.25f));
-			
-			float v = Mathf.Sin(Time.time*flickerSpeed);
-			v = (v*0.5f) + 0.5f;
-			fFlicker = Mathf.Lerp(minBrightness, 1.0f, v);
-			
-			matMantel.SetFloat("_GlowRange", fFlicker);
-			matStockingL.SetFloat("_GlowRange", fFlicker);
-			matStockingR.SetFloat("_GlowRange", fFlicker);
-		}
+		fModulatedSpeed = flickerSpeed*0.25f + (((Mathf.Sin(Time.time)*0.5f)+0.5f)*(flickerSpeed*0.25f));
+		
+		float v = Mathf.Sin(Time.time*flickerSpeed);
+		v = (v*0.5f) + 0.5f;
+		fFlicker = Mathf.Lerp(minBrightness, 1.0f, v);
+		
+		matMantel.SetFloat("_GlowRange", fFlicker);
+		matStockingL.SetFloat("_GlowRange", fFlicker);
+		matStockingR.SetFloat("_GlowRange", fFlicker);
 	}
 }
